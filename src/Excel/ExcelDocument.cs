@@ -3,7 +3,6 @@ using System.Linq;
 
 using NPOI;
 using NPOI.HSSF.UserModel;
-using NPOI.HPSF;
 using NPOI.POIFS.FileSystem;
 using NPOI.HSSF.Util;
 using NPOI.XSSF.UserModel;
