@@ -31,6 +31,9 @@ namespace Excel
         //シート名一覧
         private TextLines sheetArr = new TextLines();
 
+        // WorkbookFactory.Create changes static state of NPOI and is not safe on two threads at once
+        private static readonly object createLock = new object();
+
 
         /// <summary>
         /// エクセルファイルを開く
@@ -46,7 +49,10 @@ namespace Excel
                 // returns false. The stream is closed once the workbook is created, which lets
                 // Save or Close rewrite the same path.
                 FileStream xlsFile = new FileStream(BookName, FileMode.Open, FileAccess.ReadWrite);
-                wb = WorkbookFactory.Create(xlsFile, ImportOption.All);
+                lock (createLock)
+                {
+                    wb = WorkbookFactory.Create(xlsFile, ImportOption.All);
+                }
                 xlsFile.Close();
             }
             catch
@@ -364,7 +370,14 @@ namespace Excel
                 sheet.RemoveRow(row);
             // Moves every row below i up by one to close the gap. Callers deleting several rows
             // must go from the bottom up so that the earlier indexes stay valid.
-            sheet.ShiftRows(i + 1, GetRowCount() - 1, -1);
+            int last = GetRowCount() - 1;
+            if (i < last)
+            {
+                sheet.ShiftRows(i + 1, last, -1);
+                // An .xls sheet keeps the last row as an empty row after the shift, so it is removed.
+                if (sheet.GetRow(last) != null)
+                    sheet.RemoveRow(sheet.GetRow(last));
+            }
         }
 
         /// <summary>
