@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Excel;
+using NPOI.SS.UserModel;
 using Xunit;
 
 namespace Tests
@@ -32,6 +33,58 @@ namespace Tests
                 Assert.Equal(books.Length, (int)domain.GetData("opened"));
                 AppDomain.Unload(domain);
             }
+        }
+    
+        [Fact]
+        public void SaveUnderNewNameWithAddedSheetAndCellsOfEachKind()
+        {
+            string dir = Books.Dir();
+            string first = Books.Make(Path.Combine(dir, "a.xlsx"), new[] { new[] { " x ", "" }, new[] { "gone" }, new[] { "z" } });
+            byte[] before = File.ReadAllBytes(first);
+            var ex = new ExcelDocument();
+            Assert.True(ex.Open(first));
+            Assert.True(ex.AddSheet("Added"));
+            Assert.Equal(2, ex.GetSheetCount());
+            Assert.Equal(1, ex.FindSheetIndex("Added"));
+            Assert.True(ex.SelectSheet("Added"));
+            ex.SetCell(0, 0, "text");
+            ex.SetCell(0, 1, "12");
+            ex.SetCell(1, 0, 2.5);
+            ex.SetCell(1, 1, new DateTime(2026, 12, 13));
+            ex.SetCellFormula2(1, 2, "A2*2");
+            Assert.True(ex.SelectSheet(0));
+            ex.DeleteRow(0, 1);
+            ex.RemoveEmptyCells();
+            string second = Path.Combine(dir, "b.xlsx");
+            Assert.True(ex.Save(second));
+            Assert.True(ex.Close());
+            Assert.Equal(before, File.ReadAllBytes(first));
+
+            var again = new ExcelDocument();
+            Assert.True(again.Open(second));
+            Assert.Equal("Added", again.GetSheetName(1));
+            Assert.Equal(2, again.GetRowCount());
+            Assert.Equal(" x ", again.GetCellText(0, 0));
+            Assert.Null(again.GetCell2(0, 1));
+            Assert.Equal("z", again.GetCellText(1, 0));
+            Assert.True(again.SelectSheet(1));
+            Assert.Equal("text", again.GetCellText(0, 0));
+            Assert.Equal(CellType.Numeric, again.GetCell2(0, 1).CellType);
+            Assert.Equal("2.5", again.GetCellText(1, 0));
+            Assert.Equal(new DateTime(2026, 12, 13), again.GetCell2(1, 1).DateCellValue);
+            Assert.Equal("A2*2", again.GetCellFormula(1, 2));
+            again.Close();
+        }
+
+        [Fact]
+        public void SetCellAsTextKeepsLeadingZeroOnNewCell()
+        {
+            var ex = new ExcelDocument();
+            ex.Open(Books.Make(Path.Combine(Books.Dir(), "a.xls"), new[] { new[] { "a" } }));
+            ex.SetCell(0, 1, "007", true);
+            ex.SetCell(3, 0, "008", true);
+            Assert.Equal("007", ex.GetCell2(0, 1).StringCellValue);
+            Assert.Equal("008", ex.GetCell2(3, 0).StringCellValue);
         }
     }
 }

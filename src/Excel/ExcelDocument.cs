@@ -434,11 +434,11 @@ namespace Excel
             {
                 // 行またはセルが無い場合は作成する
                 ICell cell = (sheet.GetRow(i) ?? sheet.CreateRow(i)).CreateCell(j);
-                if (Util.IsNumber(str))
+                if (Util.IsNumber(str) && str2 == false)
                 {
                     cell.SetCellValue(Util.ToDouble(str));
                 }
-                else if (Util.IsDate(str))
+                else if (Util.IsDate(str) && str2 == false)
                 {
                     cell.SetCellValue(Util.ToDate(str));
                 }

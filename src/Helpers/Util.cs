@@ -129,7 +129,7 @@ namespace Helpers
         public static double RoundHalf(double db, Int32 num)
         {
             double x = Math.Pow(10, num);
-            return Math.Round(db * x) / x;
+            return Math.Round(db * x, MidpointRounding.AwayFromZero) / x;
         }
 
         /// <summary>

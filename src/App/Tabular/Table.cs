@@ -290,10 +290,10 @@ namespace App.Tabular
             try
             {
                 // A cell that will not parse as a double is overwritten with the amount alone. For
-                // example, "2.5" plus 1 passes 3.5, but "abc" plus 1 stores "1".
+                // example, "2.5" plus 1 stores "3.5", but "abc" plus 1 stores "1".
                 double parse = double.Parse(rows[row].Get(column)) + amount;
 
-                rows[row].AddToValue(column, parse);
+                rows[row].Set(column, parse.ToString());
             }
             catch
             {

@@ -419,6 +419,10 @@ namespace App.Tabular
             }
             // The text after the last separator is always added, so "a\tb" gives two items and an
             // empty string gives one empty item.
+            if (trim)
+            {
+                tmp = tmp.Substring(1, tmp.Length - 2);
+            }
             Add(tmp);
         }
 

@@ -1,0 +1,67 @@
+using System.IO;
+using System.Windows.Forms;
+using App.Tabular;
+using Xunit;
+
+namespace Tests
+{
+    public class TableTests
+    {
+        static TextLines Row(string line)
+        {
+            var row = new TextLines();
+            row.Split(line, ",");
+            return row;
+        }
+
+        static Table Of(params string[] lines)
+        {
+            var table = new Table();
+            foreach (string line in lines) table.AddRow(Row(line));
+            return table;
+        }
+
+        [Fact]
+        public void EditFindExportAndCopy()
+        {
+            Table table = Of("k1,1", "k2,2", "k3,3");
+            table.InsertRow(2, Row("new,9"));
+            table.RemoveRow(4);
+            table.SwapRows(1, 3);
+            table.SetValue(2, 2, "x");
+            Assert.Equal(3ul, table.FindRow("k1", 1));
+            Assert.Equal(0ul, table.FindRow("k3", 1));
+            Assert.Equal(2ul, table.FindRow("x", 2));
+            Assert.Equal(new[,] { { "k2", "2" }, { "new", "x" }, { "k1", "1" } }, table.ToArray());
+
+            var copy = new Table();
+            table.CopyTo(ref copy);
+            table.SetValue(1, 1, "changed");
+            Assert.Equal("k2", copy.GetValue(1, 1));
+
+            copy.CopyToClipboard();
+            Assert.Equal("k2\t2\nnew\tx\nk1\t1\n", Clipboard.GetText());
+        }
+
+        [Fact]
+        public void AddToValueAddsOnce()
+        {
+            Table table = Of("a,2.5", "b,abc");
+            table.AddToValue(1, 2, 1);
+            table.AddToValue(2, 2, 1);
+            Assert.Equal("3.5", table.GetValue(1, 2));
+            Assert.Equal("1", table.GetValue(2, 2));
+        }
+
+        [Fact]
+        public void CsvSavedQuotedLoadsWithoutQuotes()
+        {
+            string path = Path.Combine(Books.Dir(), "t.csv");
+            Assert.True(Of("a,1", "b,2").SaveCsv(path, ",", "\""));
+            Assert.Equal("\"a\",\"1\"\n\"b\",\"2\"\n", File.ReadAllText(path));
+            var loaded = new Table();
+            Assert.True(loaded.LoadCsv(path, ",", true));
+            Assert.Equal(new[,] { { "a", "1" }, { "b", "2" } }, loaded.ToArray());
+        }
+    }
+}
