@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using App.Tabular;
 using Xunit;
@@ -62,6 +63,32 @@ namespace Tests
             var loaded = new Table();
             Assert.True(loaded.LoadCsv(path, ",", true));
             Assert.Equal(new[,] { { "a", "1" }, { "b", "2" } }, loaded.ToArray());
+        }
+    
+        static string Keys(Table table)
+        {
+            return string.Concat(Enumerable.Range(1, (int)table.GetRowCount()).Select(row => table.GetValue((ulong)row, 1)));
+        }
+
+        [Fact]
+        public void SortByKeyWithRepeatsOneAndNone()
+        {
+            Table table = Of("c,1", "b,2", "a,3", "c,4");
+            TextLinesTests.Returns(() => table.Sort());
+            Assert.Equal("abcc", Keys(table));
+            Assert.Equal(3ul, table.FindRow("c", 1));
+            TextLinesTests.Returns(() => table.Sort(true));
+            Assert.Equal("ccba", Keys(table));
+            Assert.Equal(4ul, table.FindRow("a", 1));
+            table.SwapRows(1, 2);
+            table.SwapRows(2, 4);
+            Assert.Equal(1ul, table.FindRow("c", 1));
+            Assert.Equal(2ul, table.FindRow("a", 1));
+
+            Table one = Of("x,1"), none = Of();
+            TextLinesTests.Returns(() => { one.Sort(); none.Sort(true); });
+            Assert.Equal("x", Keys(one));
+            Assert.Equal(0ul, none.GetRowCount());
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using App.Tabular;
 using Xunit;
 
@@ -38,6 +40,33 @@ namespace Tests
             var lines = new TextLines();
             lines.Split("'a','b','c'", ",", true);
             Assert.Equal("a|b|c", lines.Join("|"));
+        }
+    
+        /// <summary>Fails instead of hanging when a sort never returns.</summary>
+        public static void Returns(Action sort)
+        {
+            Assert.True(Task.Run(sort).Wait(10000), "did not return");
+        }
+
+        [Fact]
+        public void SortWithRepeatsOneAndNone()
+        {
+            TextLines lines = Of("c", "b", "a", "c");
+            Returns(() => lines.Sort());
+            Assert.Equal("a,b,c,c", lines.Join(","));
+            Assert.Equal(3ul, lines.IndexOf("c"));
+            Returns(() => lines.Sort(true));
+            Assert.Equal("c,c,b,a", lines.Join(","));
+            Assert.Equal(4ul, lines.IndexOf("a"));
+            lines.Swap(1, 2);
+            lines.Swap(2, 4);
+            Assert.Equal(1ul, lines.IndexOf("c"));
+            Assert.Equal(2ul, lines.IndexOf("a"));
+
+            TextLines one = Of("x"), none = Of();
+            Returns(() => { one.Sort(); none.Sort(true); });
+            Assert.Equal("x", one.Join(","));
+            Assert.Equal(0ul, none.GetCount());
         }
     }
 }

@@ -323,11 +323,7 @@ namespace App.Tabular
             rows[first] = rows[second];
             rows[second] = temp;
 
-            keyIndex.Remove(rows[first].Get(keyColumn));
-            keyIndex.Remove(rows[second].Get(keyColumn));
-
-            keyIndex.Add(rows[first].Get(keyColumn), (second + 1));
-            keyIndex.Add(rows[second].Get(keyColumn), (first + 1));
+            keyIndexDirty = true;
         }
 
         //puts an element into row X
@@ -448,7 +444,7 @@ namespace App.Tabular
                 }
             }
 
-            if (low < (left - 1))
+            if (low + 1 < left)
             {
                 QuickSort(low, left - 1, descending);
             }
@@ -461,7 +457,10 @@ namespace App.Tabular
         //public method for sorting rows by the key column
         public void Sort(bool descending = false)
         {
-            QuickSort(0, GetRowCount() - 1, descending);
+            if (GetRowCount() > 0)
+            {
+                QuickSort(0, GetRowCount() - 1, descending);
+            }
         }
 
 

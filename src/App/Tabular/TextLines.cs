@@ -162,10 +162,7 @@ namespace App.Tabular
             num_StringArray[ul2] = str1;
 
             //辞書も更新
-            values2index.Remove(num_StringArray[ul1]);
-            values2index.Remove(num_StringArray[ul2]);
-            values2index.Add(num_StringArray[ul1], ul2 + 1ul);
-            values2index.Add(num_StringArray[ul2], ul1 + 1ul);
+            odc_updated = true;
         }
 
         /// <summary>
@@ -355,7 +352,7 @@ namespace App.Tabular
                     break;
                 }
             }
-            if (px < l - 1) sort1(px, l - 1, arw);
+            if (px + 1 < l) sort1(px, l - 1, arw);
             if (r + 1 < py) sort1(r + 1, py, arw);
         }
 
@@ -366,7 +363,7 @@ namespace App.Tabular
         public void Sort(Boolean arw = false)
         {
             // sort1 takes 0-based bounds and adds 1 when it calls Get and Swap.
-            sort1(0, GetCount() - 1, arw);
+            if (GetCount() > 0) sort1(0, GetCount() - 1, arw);
         }
 
         /// <summary>
