@@ -34,7 +34,7 @@ namespace Tests
                 AppDomain.Unload(domain);
             }
         }
-    
+
         [Fact]
         public void SaveUnderNewNameWithAddedSheetAndCellsOfEachKind()
         {
