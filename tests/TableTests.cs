@@ -64,7 +64,7 @@ namespace Tests
             Assert.True(loaded.LoadCsv(path, ",", true));
             Assert.Equal(new[,] { { "a", "1" }, { "b", "2" } }, loaded.ToArray());
         }
-    
+
         static string Keys(Table table)
         {
             return string.Concat(Enumerable.Range(1, (int)table.GetRowCount()).Select(row => table.GetValue((ulong)row, 1)));

@@ -41,7 +41,7 @@ namespace Tests
             lines.Split("'a','b','c'", ",", true);
             Assert.Equal("a|b|c", lines.Join("|"));
         }
-    
+
         /// <summary>Fails instead of hanging when a sort never returns.</summary>
         public static void Returns(Action sort)
         {
