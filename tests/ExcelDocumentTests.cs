@@ -77,6 +77,19 @@ namespace Tests
         }
 
         [Fact]
+        public void MissingSheetNameKeepsTheSheetAndDeleteRowActsOnTheGivenSheet()
+        {
+            var ex = new ExcelDocument();
+            ex.Open(Books.Make(Path.Combine(Books.Dir(), "a.xlsx"), new[] { new[] { "a0" } }, new[] { new[] { "b0" }, new[] { "b1" } }));
+            Assert.False(ex.SelectSheet("Missing"));
+            Assert.Equal("a0", ex.GetCellText(0, 0));
+            ex.DeleteRow(1, 0);
+            Assert.Equal("b1", ex.GetCellText(0, 0));
+            Assert.True(ex.SelectSheet(0));
+            Assert.Equal("a0", ex.GetCellText(0, 0));
+        }
+
+        [Fact]
         public void SetCellAsTextKeepsLeadingZeroOnNewCell()
         {
             var ex = new ExcelDocument();

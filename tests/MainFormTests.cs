@@ -28,7 +28,7 @@ namespace Tests
 
         static readonly string[][] Sheet =
         {
-            new[] { " a ", " 007 ", " 12 " },
+            new[] { " a ", " 007 ", " 12 ", " 09012345678 ", " 1-2 " },
             new[] { "  ", " " },
             null,
             new[] { "b  ", null, "x y" },
@@ -65,7 +65,7 @@ namespace Tests
         public void DropThenTrimEachBookInParallel(bool deleteBlankRows)
         {
             string dir = Books.Dir();
-            string[] books = new[] { ".xls", ".xlsx", ".xlsx", ".xlsx" }
+            string[] books = new[] { ".xls", ".xlsx", ".XLSX", ".xlsx" }
                 .Select((ext, n) => Books.Make(Path.Combine(dir, "b" + n + ext), Sheet, new[] { new[] { " c " } })).ToArray();
             using (var form = NewForm())
             {
@@ -79,8 +79,8 @@ namespace Tests
                 Assert.Equal(new[] { 1, 2, 3, 4 }, done);
             }
             string[] expected = deleteBlankRows
-                ? new[] { "a|007|#12", "b|x y" }
-                : new[] { "a|007|#12", "|", null, "b|x y", "" };
+                ? new[] { "a|007|#12|09012345678|1-2", "b|x y" }
+                : new[] { "a|007|#12|09012345678|1-2", "|", null, "b|x y", "" };
             foreach (string book in books)
             {
                 Assert.Equal(expected, Books.Read(book, 0));
@@ -114,6 +114,43 @@ namespace Tests
                 Task.Delay(500).Wait();
             }
             Assert.Equal(before, File.ReadAllBytes(book));
+        }
+
+        [Fact]
+        public void TrimWarnsOfABookItCouldNotOpenAndDoesTheOthers()
+        {
+            string dir = Books.Dir();
+            string book = Books.Make(Path.Combine(dir, "b.xlsx"), Sheet);
+            string bad = Path.Combine(dir, "bad.xlsx");
+            File.WriteAllText(bad, "not a workbook");
+            string caption = null;
+            using (var form = NewForm())
+            {
+                Drop(form, bad, book);
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += delegate
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form);
+                    if (box == null) return;
+                    timer.Stop();
+                    box.Controls.OfType<Button>().Single(b => b.Text == "Yes").PerformClick();
+                };
+                timer.Start();
+                Button(form, "Trim").PerformClick();
+                timer.Dispose();
+                // The closing message is shown from a pool thread once every book is done.
+                for (int wait = 0; wait < 600 && caption == null; wait++)
+                {
+                    Application.DoEvents();
+                    Task.Delay(50).Wait();
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form);
+                    if (box == null) continue;
+                    caption = box.Text;
+                    box.Invoke(new Action(box.Close));
+                }
+            }
+            Assert.Equal("警告", caption);
+            Assert.Equal(new[] { "a|007|#12|09012345678|1-2", "b|x y" }, Books.Read(book, 0));
         }
 
         [Fact]

@@ -45,6 +45,15 @@ namespace Tests
         }
 
         [Fact]
+        public void FindRowAfterRemovingAColumnBeforeTheKey()
+        {
+            Table table = Of("1,a,p", "2,b,q");
+            Assert.Equal(1ul, table.FindRow("a", 2));
+            table.SetColumnCount(1);
+            Assert.Equal(1ul, table.FindRow("p", 2));
+        }
+
+        [Fact]
         public void AddToValueAddsOnce()
         {
             Table table = Of("a,2.5", "b,abc");

@@ -40,6 +40,8 @@ namespace Tests
             var lines = new TextLines();
             lines.Split("'a','b','c'", ",", true);
             Assert.Equal("a|b|c", lines.Join("|"));
+            lines.Split("'a',,x", ",", true);
+            Assert.Equal("a||x", lines.Join("|"));
         }
 
         /// <summary>Fails instead of hanging when a sort never returns.</summary>

@@ -26,7 +26,10 @@ namespace Tests
         {
             Assert.Equal(2.56, Util.RoundDown(2.567, 2));
             Assert.Equal(-2.57, Util.RoundUp(-2.561, 2));
+            Assert.Equal(0.29, Util.RoundDown(0.29, 2));
+            Assert.Equal(1.1, Util.RoundUp(1.1, 2));
             Assert.True(Util.IsLike("abc", "a?c") && !Util.IsLike("xabc", "a*"));
+            Assert.True(Util.IsLike("f(1.xls", "f(*.xls") && !Util.IsLike("abxls", "*.xls"));
             Assert.Equal(12345678901L, Util.ToLong("12345678901"));
             Assert.Equal(0, Util.ToInt("1.5"));
             Assert.Equal(0.5, Util.ToDouble("0.5"));
@@ -42,6 +45,7 @@ namespace Tests
         {
             Assert.Equal(3, Util.RoundHalf(2.5, 0));
             Assert.Equal(0.13, Util.RoundHalf(0.125, 2));
+            Assert.Equal(1.01, Util.RoundHalf(1.005, 2));
         }
     }
 }

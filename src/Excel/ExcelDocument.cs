@@ -43,12 +43,13 @@ namespace Excel
         public Boolean Open(string str)
         {
             BookName = str;
+            FileStream xlsFile = null;
             try
             {
                 // Opened with ReadWrite access, so a read-only or locked file fails here and Open
-                // returns false. The stream is closed once the workbook is created, which lets
-                // Save or Close rewrite the same path.
-                FileStream xlsFile = new FileStream(BookName, FileMode.Open, FileAccess.ReadWrite);
+                // returns false. The stream is closed once the workbook is created, or when it is
+                // not a workbook, which lets Save or Close rewrite the same path.
+                xlsFile = new FileStream(BookName, FileMode.Open, FileAccess.ReadWrite);
                 lock (createLock)
                 {
                     wb = WorkbookFactory.Create(xlsFile, ImportOption.All);
@@ -57,6 +58,7 @@ namespace Excel
             }
             catch
             {
+                xlsFile?.Close();
                 return false;
             }
 
@@ -183,7 +185,8 @@ namespace Excel
         {
             try
             {
-                sheet = wb.GetSheet(str);
+                // A missing name gives -1, which GetSheetAt rejects, so the current sheet stays.
+                sheet = wb.GetSheetAt(wb.GetSheetIndex(str));
             }
             catch
             {
@@ -364,7 +367,8 @@ namespace Excel
         /// <param name="i">対象行</param>
         public void DeleteRow(int n, int i)
         {
-            wb.GetSheetAt(n);
+            // Sheet n becomes the current sheet, as SelectSheet(n) would make it.
+            sheet = wb.GetSheetAt(n);
             IRow row = sheet.GetRow(i);
             if (row != null)
                 sheet.RemoveRow(row);

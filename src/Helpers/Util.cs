@@ -86,16 +86,17 @@ namespace Helpers
         /// <returns>指定した小数以下を切り捨てた数値</returns>
         public static double RoundDown(double db, Int32 num)
         {
-            double x = Math.Pow(10, num);
+            // Reckoned in decimal: 0.29 * 100 is 28.999999999999996 in double and would give 0.28.
+            decimal x = (decimal)Math.Pow(10, num);
             // Truncates toward zero. RoundDown(2.567, 2) gives 2.56 and RoundDown(-2.567, 2) gives
             // -2.56.
             if (db > 0)
             {
-                return Math.Floor(db * x) / x;
+                return (double)(Math.Floor((decimal)db * x) / x);
             }
             else
             {
-                return Math.Ceiling(db * x) / x;
+                return (double)(Math.Ceiling((decimal)db * x) / x);
             }
         }
 
@@ -107,16 +108,17 @@ namespace Helpers
         /// <returns>指定した小数以下を切り上げた数値</returns>
         public static double RoundUp(double db, Int32 num)
         {
-            double x = Math.Pow(10, num);
+            // Reckoned in decimal: 1.1 * 100 is 110.00000000000001 in double and would give 1.11.
+            decimal x = (decimal)Math.Pow(10, num);
             // Rounds away from zero. RoundUp(2.561, 2) gives 2.57 and RoundUp(-2.561, 2) gives
             // -2.57.
             if (db > 0)
             {
-                return Math.Ceiling(db * x) / x;
+                return (double)(Math.Ceiling((decimal)db * x) / x);
             }
             else
             {
-                return Math.Floor(db * x) / x;
+                return (double)(Math.Floor((decimal)db * x) / x);
             }
         }
 
@@ -128,8 +130,9 @@ namespace Helpers
         /// <returns>指定した小数以下を四捨五入した数値</returns>
         public static double RoundHalf(double db, Int32 num)
         {
-            double x = Math.Pow(10, num);
-            return Math.Round(db * x, MidpointRounding.AwayFromZero) / x;
+            // Reckoned in decimal: 1.005 * 100 is 100.49999999999999 in double and would give 1.
+            decimal x = (decimal)Math.Pow(10, num);
+            return (double)(Math.Round((decimal)db * x, MidpointRounding.AwayFromZero) / x);
         }
 
         /// <summary>
@@ -153,8 +156,8 @@ namespace Helpers
             string t = "";
             for (int i = 0; i < reg.Length; i++)
             {
-                // Only ? and * are translated; every other character goes into the pattern as
-                // written.
+                // Only ? and * are translated; every other character is escaped, so "." and "("
+                // match only themselves.
                 if (reg.Substring(i, 1) == "?")
                 {
                     t += ".";
@@ -165,7 +168,7 @@ namespace Helpers
                 }
                 else
                 {
-                    t += reg.Substring(i, 1);
+                    t += Regex.Escape(reg.Substring(i, 1));
                 }
             }
             // Anchored at both ends so the whole string must match: "a*" matches "abc" but not
@@ -324,7 +327,7 @@ namespace Helpers
         public static string Mid(string str, int num)
         {
             // Passing the full length as len makes the result everything from num onward.
-            return Mid(str, num, str.Length);
+            return Mid(str, num, (str ?? "").Length);
         }
 
         /// <summary>

@@ -54,9 +54,9 @@ namespace Ui
             // 指定できる拡張子はxls,xlsx,xlsmのみ
             for (int i = 0; i < strArrayPath.Length; i++)
             {
-                System.String extension = Path.GetExtension(strArrayPath[i]);
+                // Lower-cased first, as Windows does not tell "Book.XLSX" from "Book.xlsx".
+                System.String extension = Path.GetExtension(strArrayPath[i]).ToLower();
 
-                // The comparison is case-sensitive, so a file ending in ".XLSX" is not added.
                 if (extension == ".xls" || extension == ".xlsx" || extension == ".xlsm")
                 {
                     filepath.Add(strArrayPath[i]);
@@ -135,11 +135,11 @@ namespace Ui
                             if (Util.IsNumber(ex.GetCellText(row, col).Trim()))
                             {
                                 dLength = Util.ToDouble(ex.GetCellText(row, col).Trim());
-                                iLength = Util.ToInt(ex.GetCellText(row, col).Trim());
+                                iLength = Util.ToLong(ex.GetCellText(row, col).Trim());
 
-                                // A whole number written with a leading zero, such as "007", is
-                                // written back as text so that the zero survives. "7", "0.5" and a
-                                // lone "0" are stored as numbers.
+                                // A whole number written with a leading zero, such as "007" or a
+                                // phone number "09012345678", is written back as text so that the
+                                // zero survives. "7", "0.5" and a lone "0" are stored as numbers.
                                 if ((dLength != 0) && (dLength == iLength) && (ex.GetCellText(row, col).Trim().Substring(0, 1) == "0"))
                                 {
                                     ex.SetCell(row, col, ex.GetCellText(row, col).Trim(), true);
@@ -151,7 +151,8 @@ namespace Ui
                             }
                             else
                             {
-                                ex.SetCell(row, col, ex.GetCellText(row, col).Trim());
+                                // Other text stays text, so "1-2" is not turned into a date.
+                                ex.SetCell(row, col, ex.GetCellText(row, col).Trim(), true);
                             }
                             // Reads the value again after SetCell, so the row counts as blank only
                             // if every existing cell is empty after trimming.
@@ -206,14 +207,38 @@ namespace Ui
             // ブック件数分のループ（並列分散）
             i = (int)filepath.GetCount() + 1;
             // Runs off the UI thread so the form stays responsive. Parallel.For waits for every
-            // workbook, so the message box appears after all of them, whether or not each one
-            // could be opened.
+            // workbook, so the message box appears after all of them, and it names each one that
+            // could not be opened or failed while it was worked on.
             System.Threading.Tasks.Task.Run(() =>
             {
+                TextLines failed = new TextLines();
                 // Parallel.For excludes its upper bound, so the workbook numbers run from 1 to the
                 // path count.
-                Parallel.For(1, i, it => subBookExe(filepath.Get((ulong)it), it));
-                MessageBox.Show("正常に終了しました。", "情報", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Parallel.For(1, i, it =>
+                {
+                    int ret = -1;
+                    try
+                    {
+                        ret = subBookExe(filepath.Get((ulong)it), it);
+                    }
+                    catch
+                    {
+                        // 作業中の表示を戻す
+                        lbList.BeginInvoke(new Action(delegate { lbList.Items[it - 1] = filepath.Get((ulong)it); }));
+                    }
+                    if (ret < 0)
+                    {
+                        lock (failed) failed.Add(filepath.Get((ulong)it));
+                    }
+                });
+                if (failed.GetCount() == 0)
+                {
+                    MessageBox.Show("正常に終了しました。", "情報", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
+                else
+                {
+                    MessageBox.Show("処理できなかったブックがあります。\n" + failed.Join("\n"), "警告", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
             });
         }
 

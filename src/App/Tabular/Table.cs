@@ -101,8 +101,8 @@ namespace App.Tabular
 
             if (!keyIndexDirty)
             {
-                // Only removing the key column itself marks the index stale.
-                keyIndexDirty = (keyColumn == column ? true : false);
+                // Removing the key column, or one before it that shifts it, marks the index stale.
+                keyIndexDirty = (keyColumn >= column ? true : false);
             }
         }
 
@@ -569,15 +569,15 @@ namespace App.Tabular
         {
             string line;
             TextLines entry;
-            StreamReader reader;
+            StreamReader reader = null;
 
             try
             {
                 reader = new StreamReader(path);
                 
                 // Rows are appended to the current contents, because the table is not reset. Each
-                // physical line becomes one row. If reading fails, the rows already added stay and
-                // the method returns false.
+                // physical line becomes one row. If reading fails, the rows already added stay, the
+                // file is closed and the method returns false.
                 while ((line = reader.ReadLine()) != null)
                 {
                     entry = new TextLines();
@@ -587,6 +587,7 @@ namespace App.Tabular
             }
             catch
             {
+                reader?.Close();
                 return false;
             }
 

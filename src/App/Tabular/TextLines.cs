@@ -400,10 +400,10 @@ namespace App.Tabular
             {
                 if (str.Substring(i, 1) == sep)
                 {
-                    if (trim)
+                    if (trim && tmp.Length >= 2)
                     {
                         // With trim on, an element loses its first and last character, so "'a'"
-                        // becomes "a".
+                        // becomes "a". An empty or one-character element has none to lose.
                         tmp = tmp.Substring(1, tmp.Length - 2);
                     }
                     Add(tmp);
@@ -416,7 +416,7 @@ namespace App.Tabular
             }
             // The text after the last separator is always added, so "a\tb" gives two items and an
             // empty string gives one empty item.
-            if (trim)
+            if (trim && tmp.Length >= 2)
             {
                 tmp = tmp.Substring(1, tmp.Length - 2);
             }
