@@ -90,11 +90,11 @@ namespace Ui
             ExcelDocument ex = new ExcelDocument();
             // Collects the indexes of the blank rows of the current sheet, as text and in
             // ascending order.
-            TextLines sheetList = new TextLines();
+            TextLines blankRows = new TextLines();
             string sdata;
-            int iTmp, sheetcnt = 0, rowcnt=0;
+            int sheetNo, rowcnt = 0, colcnt=0;
             int row, col;
-            double dLength, iLength;
+            double dValue, iValue;
 
             // ブックを開く
             if (!ex.Open(str))
@@ -116,31 +116,30 @@ namespace Ui
             }
 
             // シートごとに処理する。
-            for (iTmp = 0; iTmp < ex.GetSheetCount(); iTmp++)
+            for (sheetNo = 0; sheetNo < ex.GetSheetCount(); sheetNo++)
             {
                 // Sets the sheet that GetRowCount, GetCell2, SetCell and DeleteRow act on.
-                ex.SelectSheet(iTmp);
-                // By what the code assigns, sheetcnt holds the row count and rowcnt the column
-                // count of the widest row.
-                sheetcnt = ex.GetRowCount();
-                rowcnt = ex.GetColumnCount();
-                sheetList.Clear();
-                for (row = 0; row < sheetcnt; row++)
+                ex.SelectSheet(sheetNo);
+                // colcnt is the column count of the widest row.
+                rowcnt = ex.GetRowCount();
+                colcnt = ex.GetColumnCount();
+                blankRows.Clear();
+                for (row = 0; row < rowcnt; row++)
                 {
                     sdata = "";
-                    for (col = 0; col < rowcnt; col++)
+                    for (col = 0; col < colcnt; col++)
                     {
                         if (ex.GetCell2(row, col) != null)
                         {
                             if (Util.IsNumber(ex.GetCellText(row, col).Trim()))
                             {
-                                dLength = Util.ToDouble(ex.GetCellText(row, col).Trim());
-                                iLength = Util.ToLong(ex.GetCellText(row, col).Trim());
+                                dValue = Util.ToDouble(ex.GetCellText(row, col).Trim());
+                                iValue = Util.ToLong(ex.GetCellText(row, col).Trim());
 
                                 // A whole number written with a leading zero, such as "007" or a
                                 // phone number "09012345678", is written back as text so that the
                                 // zero survives. "7", "0.5" and a lone "0" are stored as numbers.
-                                if ((dLength != 0) && (dLength == iLength) && (ex.GetCellText(row, col).Trim().Substring(0, 1) == "0"))
+                                if ((dValue != 0) && (dValue == iValue) && (ex.GetCellText(row, col).Trim().Substring(0, 1) == "0"))
                                 {
                                     ex.SetCell(row, col, ex.GetCellText(row, col).Trim(), true);
                                 }
@@ -162,17 +161,17 @@ namespace Ui
                     if ((sdata == "") && (cbDeleteRow.Checked))
                     {
                         // 空白行リストを作る
-                        sheetList.Add(row.ToString());
+                        blankRows.Add(row.ToString());
                     }
                 }
 
                 // 空白行リストの行を削除する．
-                for (row = (int)sheetList.GetCount(); row >= 1; row--)
+                for (row = (int)blankRows.GetCount(); row >= 1; row--)
                 {
                     // Deletes from the highest index down, because each delete moves all later
-                    // rows up by one. sheetList is 1-based, so the loop runs from its count down
+                    // rows up by one. blankRows is 1-based, so the loop runs from its count down
                     // to 1.
-                    ex.DeleteRow(iTmp, Util.ToInt(sheetList.Get((ulong)row)));
+                    ex.DeleteRow(sheetNo, Util.ToInt(blankRows.Get((ulong)row)));
                 }
             }
 
