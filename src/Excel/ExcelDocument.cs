@@ -166,7 +166,7 @@ namespace Excel
         {
             try
             {
-                ISheet sheet = wb.CreateSheet(str);
+                wb.CreateSheet(str);
             }
             catch
             {
@@ -414,18 +414,18 @@ namespace Excel
         /// <param name="i">対象行</param>
         /// <param name="j">対象列</param>
         /// <param name="str">上書きしたいデータ</param>
-        /// <param name="str2">true:文字列として書き込む</param>
-        public void SetCell(int i, int j, string str, Boolean str2 = false)
+        /// <param name="asText">true:文字列として書き込む</param>
+        public void SetCell(int i, int j, string str, Boolean asText = false)
         {
             try
             {
                 ICell cell = sheet.GetRow(i).GetCell(j);
-                // str2 forces a string cell, so "007" is kept as text instead of becoming 7.
-                if (Util.IsNumber(str) && str2 == false)
+                // asText forces a string cell, so "007" is kept as text instead of becoming 7.
+                if (Util.IsNumber(str) && asText == false)
                 {
                     cell.SetCellValue(Util.ToDouble(str));
                 }
-                else if (Util.IsDate(str) && str2 == false)
+                else if (Util.IsDate(str) && asText == false)
                 {
                     cell.SetCellValue(Util.ToDate(str));
                 }
@@ -438,11 +438,11 @@ namespace Excel
             {
                 // 行またはセルが無い場合は作成する
                 ICell cell = (sheet.GetRow(i) ?? sheet.CreateRow(i)).CreateCell(j);
-                if (Util.IsNumber(str) && str2 == false)
+                if (Util.IsNumber(str) && asText == false)
                 {
                     cell.SetCellValue(Util.ToDouble(str));
                 }
-                else if (Util.IsDate(str) && str2 == false)
+                else if (Util.IsDate(str) && asText == false)
                 {
                     cell.SetCellValue(Util.ToDate(str));
                 }
