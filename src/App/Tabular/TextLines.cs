@@ -14,11 +14,11 @@ namespace App.Tabular
         private string[] num_StringArray;
         /// <summary>
         /// Maps each value to the position of its first occurrence. It is rebuilt on demand when
-        /// odc_updated is true or the dictionary is empty.
+        /// index_stale is true or the dictionary is empty.
         /// </summary>
         private Dictionary<string, ulong> values2index;
         //辞書が更新されていたらT
-        private bool odc_updated;
+        private bool index_stale;
 
         /// <summary>
         /// コンストラクタ
@@ -66,7 +66,6 @@ namespace App.Tabular
             tmp[cnt_num] = str;
             cnt_num += 1;
 
-            num_StringArray = new string[cnt_num + 1];
             num_StringArray = tmp;
 
             // 添字の辞書に登録する　例外は処理上問題ない
@@ -121,7 +120,7 @@ namespace App.Tabular
             // The value at this position may no longer match its dictionary key, so the dictionary
             // is marked for rebuilding.
             if (ul <= 0 || ul > cnt_num) return;
-            odc_updated = true;
+            index_stale = true;
             num_StringArray[ul - 1] = str;
         }
 
@@ -140,7 +139,7 @@ namespace App.Tabular
             {
                 ul -= 1;
             }
-            odc_updated = true;
+            index_stale = true;
             // A non-numeric value counts as 0, so adding 2.5 to "abc" stores "2.5".
             double dTmp = Util.ToDouble(num_StringArray[ul]) + dbl;
             num_StringArray[ul] = dTmp.ToString();
@@ -162,7 +161,7 @@ namespace App.Tabular
             num_StringArray[ul2] = str1;
 
             //辞書も更新
-            odc_updated = true;
+            index_stale = true;
         }
 
         /// <summary>
@@ -172,7 +171,7 @@ namespace App.Tabular
         {
             // The rebuild is skipped only when nothing has changed and the dictionary is not
             // empty.
-            if (odc_updated == false && values2index.Count >= 1)
+            if (index_stale == false && values2index.Count >= 1)
             {
                 return;
             }
@@ -189,7 +188,7 @@ namespace App.Tabular
                     values2index.Add(num_StringArray[q], q + 1ul);
                 }
             }
-            odc_updated = false;
+            index_stale = false;
         }
 
         /// <summary>
@@ -225,7 +224,7 @@ namespace App.Tabular
 
 
             // ダメならもう一回辞書更新
-            odc_updated = true;
+            index_stale = true;
             // After Set, Insert or RemoveAt the dictionary can hold a stale position, so it is
             // rebuilt once and checked again.
             RebuildIndex();
@@ -265,7 +264,7 @@ namespace App.Tabular
             }
             ul -= 1;
             string[] tmp = new string[cnt_num + 1];
-            odc_updated = true;
+            index_stale = true;
 
             ulong q, flg;
 
@@ -299,7 +298,7 @@ namespace App.Tabular
             // The array is kept as it is; cnt_num alone limits what Get and Add can see.
             cnt_num = 0;
             values2index.Clear();
-            odc_updated = false;
+            index_stale = false;
         }
 
         /// <summary>
@@ -311,7 +310,7 @@ namespace App.Tabular
             if (ul == 0 || ul > cnt_num) return;
             ul -= 1;
             string[] tmp = new string[cnt_num - 1];
-            odc_updated = true;
+            index_stale = true;
 
             ulong q, flg;
 
@@ -331,39 +330,39 @@ namespace App.Tabular
         }
 
         //アルファベット順に並べ替える
-        private void sort1(ulong px, ulong py, bool arw)
+        private void QuickSort(ulong low, ulong high, bool descending)
         {
-            ulong l = px, r = py;
-            string tmp = Get((px + py) / 2 + 1);
+            ulong left = low, right = high;
+            string pivot = Get((low + high) / 2 + 1);
             while (true)
             {
-                while (l <= GetCount() && tmp.CompareTo(Get(l + 1)) > 0 && arw == false || l <= GetCount() && tmp.CompareTo(Get(l + 1)) < 0 && arw == true) 
-                { l++; }
-                while (r <= GetCount() && tmp.CompareTo(Get(r + 1)) < 0 && arw == false || r <= GetCount() && tmp.CompareTo(Get(r + 1)) > 0 && arw == true) 
-                { r--; }
-                if (l < r)
+                while (left <= GetCount() && pivot.CompareTo(Get(left + 1)) > 0 && descending == false || left <= GetCount() && pivot.CompareTo(Get(left + 1)) < 0 && descending == true) 
+                { left++; }
+                while (right <= GetCount() && pivot.CompareTo(Get(right + 1)) < 0 && descending == false || right <= GetCount() && pivot.CompareTo(Get(right + 1)) > 0 && descending == true) 
+                { right--; }
+                if (left < right)
                 {
-                    Swap(l + 1, r + 1);
-                    l++;
-                    r--;
+                    Swap(left + 1, right + 1);
+                    left++;
+                    right--;
                 }
                 else
                 {
                     break;
                 }
             }
-            if (px + 1 < l) sort1(px, l - 1, arw);
-            if (r + 1 < py) sort1(r + 1, py, arw);
+            if (low + 1 < left) QuickSort(low, left - 1, descending);
+            if (right + 1 < high) QuickSort(right + 1, high, descending);
         }
 
         /// <summary>
         /// 配列をソートする
         /// </summary>
-        /// <param name="arw">true:降順 false:昇順(デフォルト)</param>
-        public void Sort(Boolean arw = false)
+        /// <param name="descending">true:降順 false:昇順(デフォルト)</param>
+        public void Sort(Boolean descending = false)
         {
-            // sort1 takes 0-based bounds and adds 1 when it calls Get and Swap.
-            if (GetCount() > 0) sort1(0, GetCount() - 1, arw);
+            // QuickSort takes 0-based bounds and adds 1 when it calls Get and Swap.
+            if (GetCount() > 0) QuickSort(0, GetCount() - 1, descending);
         }
 
         /// <summary>
