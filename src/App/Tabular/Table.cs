@@ -102,7 +102,7 @@ namespace App.Tabular
             if (!keyIndexDirty)
             {
                 // Removing the key column, or one before it that shifts it, marks the index stale.
-                keyIndexDirty = (keyColumn >= column ? true : false);
+                keyIndexDirty = keyColumn >= column;
             }
         }
 
@@ -223,9 +223,6 @@ namespace App.Tabular
             }
             grown[rowCount] = line;
 
-            rows = null;
-            rows = new TextLines[rowCount + 1];
-
             rows = grown;
 
 
@@ -284,8 +281,6 @@ namespace App.Tabular
                 row--;
             }
             else { return; }
-
-            rows[row].Get(column);
 
             try
             {
@@ -525,7 +520,7 @@ namespace App.Tabular
             // An empty table leaves the clipboard as it was.
             if (text.Length > 0)
             {
-                Clipboard.SetText(text.ToString());
+                Clipboard.SetText(text);
             }
         }
 
